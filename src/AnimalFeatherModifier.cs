@@ -109,8 +109,8 @@ namespace AnimalEditor.Population
                             typeIndex++;
                         }
 
-                        // The guard keeps the tag from going out of range, but the indexer calls
-                        // above run before it.
+                        // CollectCount makes the counts add up to animalCount, so animalIndex
+                        // stays in range for the indexer calls above and the guard holds.
                         if (animalCount > animalIndex)
                         {
                             animalCfgs[animalIndex].TagList.Add(featureInfo.Feature.Name);

@@ -95,6 +95,11 @@ namespace AnimalEditor.Population
 
             if (modifyInfoList.Count == 0)
             {
+                if (isLock)
+                {
+                    lockIndexList.Add(0);
+                }
+
                 modifyInfoList.Add(modifyInfo);
                 return;
             }

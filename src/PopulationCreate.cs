@@ -80,6 +80,9 @@ namespace AnimalEditor.Population
 
 						foreach (var animalC in result.Object)
 						{
+							// Every animal's part is added before the first spawn reports, so the whole
+							// progress counts all animals from the start.
+							var animalProgress = new ProgressAction(progressAction.GetProgressAction(1),"族群创建单只进度");
 							asyncSpawn.Add(createCb => {
 								 // Each spawn is deferred through the coroutine helper rather than
 								 // called directly inside the sequence step.
@@ -102,7 +105,7 @@ namespace AnimalEditor.Population
 											 singleCompleteCallback?.Invoke(animal, r);
 											 createCb?.Invoke(r);
 										 },
-										 new ProgressAction(progressAction.GetProgressAction(1),"族群创建单只进度")
+										 animalProgress
 									 );});
 							});
 						}

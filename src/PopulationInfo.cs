@@ -72,9 +72,15 @@ namespace AnimalEditor.Population
             }
             else if (last < 0)
             {
-                // An overshoot is removed one unit per entry, starting from the last entry.
+                // An overshoot is removed one unit per entry, starting from the last entry; an
+                // entry that rounded to zero has nothing to give.
                 for (int i = Count - 1; i >= 0; i--)
                 {
+                    if (this[i].Count == 0)
+                    {
+                        continue;
+                    }
+
                     if (0 > last++)
                     {
                         this[i].Count--;
