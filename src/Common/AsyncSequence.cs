@@ -11,8 +11,8 @@ namespace AnimalEditor.Common
     public class AsyncSequence
     {
         protected readonly List<Action<Action<AsyncResult>>> _steps = new List<Action<Action<AsyncResult>>>();
-        private readonly Action<AsyncResult>                   _completeCb;
-        private AsyncResult                                    _firstFailure;
+        private readonly Action<AsyncResult>                 _completeCb;
+        private AsyncResult                                  _firstFailure;
 
         public AsyncSequence(Action<AsyncResult> completeCb)
         {
