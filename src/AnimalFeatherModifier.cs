@@ -239,6 +239,12 @@ namespace AnimalEditor.Population
 
         private void ApplyMaterialModify(AnimalConfig animalCfg, PopulationMaterialModifyInfo info)
         {
+            if (info.Values.Count == 0)
+            {
+                _hasError = true;
+                Debug.LogWarning("Material 没有配置选项列表");
+                return;
+            }
             foreach (var material in animalCfg.SkinPartList.SelectMany(skin => skin.Current.MaterialSet, (skin, material) => material))
             {
                 // The draw is capped at the last option, e.g. a value of 5 with 3 options gives

@@ -98,6 +98,12 @@ namespace AnimalEditor.Population
 					// run one after another in a sequence.
 					asyncSpawn.Add(cb => {
 						animal.SetAnimalConfig(animalCfg, r => {
+							if (!r.IsSuccess)
+							{
+								cb?.Invoke(r);
+								return;
+							}
+
 							var asyncSequence = new AsyncSequence(cb);
 							foreach (var skinPart in animalCfg.SkinPartList)
 							{

@@ -42,6 +42,12 @@ namespace AnimalEditor.Population
 					}
 
 					_featherModifier.Modify(animalCfgs, categoryInfos);
+					if (_featherModifier.IsLastModifyError)
+					{
+						completeCallback?.Invoke(AsyncResult<AnimalConfig[]>.GetFailed($"存在错误的修改项, 请确保配置文件正确"));
+						return;
+					}
+
 					completeCallback?.Invoke(AsyncResult<AnimalConfig[]>.GetSuccess(animalCfgs));
 				}
 				else

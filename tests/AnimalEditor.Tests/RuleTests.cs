@@ -68,7 +68,7 @@ namespace AnimalEditor.Tests
         {
             var modifier = new AnimalFeatherModifier();
             foreach (var bad in new PopulationModifyInfo[] { new PopulationAdjustModifyInfo { AdjustName = "tail" },
-                new PopulationAnimationModifyInfo(), new PopulationSkinModifyInfo(), new PopulationDecalModifyInfo() })
+                new PopulationAnimationModifyInfo(), new PopulationSkinModifyInfo(), new PopulationDecalModifyInfo(), new PopulationMaterialModifyInfo() })
             {
                 modifier.Modify(new[] { _assets.Template.Copy() }, new[] { Group(FeatureCategoryType.__Survivor__Test__, (Feature("bad", bad), 1)) });
                 Assert.True(modifier.IsLastModifyError);
