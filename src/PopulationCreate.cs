@@ -73,7 +73,7 @@ namespace AnimalEditor.Population
 						var animalList = new List<IAnimalController>();
 						// The herd controller is built only after every queued spawn has reported
 						// back, and it receives only the animals that loaded successfully.
-						var asyncSpawn = new AsyncSequence(res => {
+						var asyncSequence = new AsyncSequence(res => {
 							var populationCtrl = new PopulationController(animalResCfg,
 								_featherModifier,
 								animalList,
@@ -89,7 +89,7 @@ namespace AnimalEditor.Population
 							// Every animal's part is added before the first spawn reports, so the whole
 							// progress counts all animals from the start.
 							var animalProgress = new ProgressAction(progressAction.GetProgressAction(1),"族群创建单只进度");
-							asyncSpawn.Add(createCb => {
+							asyncSequence.Add(createCb => {
 								 // Each spawn is deferred through the coroutine helper rather than
 								 // called directly inside the sequence step.
 								 CoroutineHelper.Instance.Invoke(() => {
@@ -116,7 +116,7 @@ namespace AnimalEditor.Population
 							});
 						}
 
-						asyncSpawn.Do();
+						asyncSequence.Do();
 					}
 					else
 					{
