@@ -84,7 +84,7 @@ namespace AnimalEditor.Population
 
 						var progressAction = new ProgressAction(progressCallback,"族群创建整体进度");
 
-						foreach (var animalC in result.Object)
+						foreach (var animalCfg in result.Object)
 						{
 							// Every animal's part is added before the first spawn reports, so the whole
 							// progress counts all animals from the start.
@@ -93,7 +93,7 @@ namespace AnimalEditor.Population
 								 // Each spawn is deferred through the coroutine helper rather than
 								 // called directly inside the sequence step.
 								 CoroutineHelper.Instance.Invoke(() => {
-									AnimalAvatar.Create(animalC,
+									AnimalAvatar.Create(animalCfg,
 										 _assetManager,
 										 (animal, r) => {
 											if (r.IsSuccess)
