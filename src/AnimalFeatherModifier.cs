@@ -267,9 +267,9 @@ namespace AnimalEditor.Population
                          from colData in a.material.Current.ColorList
                          select colData;
 
-            var specifiedColors = from tex in colors
-                                  where tex.Name == info.PropertyName
-                                  select tex;
+            var specifiedColors = from colData in colors
+                                  where colData.Name == info.PropertyName
+                                  select colData;
 
             foreach (var colData in specifiedColors)
             {
@@ -319,9 +319,9 @@ namespace AnimalEditor.Population
                          from floData in a.material.Current.FloatList
                          select floData;
 
-            var specifiedFloats = from tex in floats
-                                  where tex.Name == info.PropertyName
-                                  select tex;
+            var specifiedFloats = from floData in floats
+                                  where floData.Name == info.PropertyName
+                                  select floData;
 
             foreach (var floData in specifiedFloats)
             {
